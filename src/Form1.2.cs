@@ -68,6 +68,21 @@ namespace WS10MS03A
         // hilo3 : device9
         private void clear_Disp9()
         {
+            // Back to the zero captions that device_Link9 shows for the type; zero readings stop
+            // the polling.
+            if (Type[9] == 2)
+            {
+                devPwm9.Text = "R 0%";
+                devRpm9.Text = "G 0%";
+                devPam9.Text = "B 0%";
+            }
+            else
+            {
+                devPwm9.Text = "0%";
+                devRpm9.Text = (Type[9] == 3) ? "No Use" : "0 RPM";
+                devPam9.Text = "0 mA";
+            }
+            devPwmi[9] = 0; devRpmi[9] = 0; devPami[9] = 0;
         }
 
         // event for device 9 : Link 

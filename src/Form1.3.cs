@@ -54,6 +54,7 @@ namespace WS10MS03A
                     case 6:
                         buttUnl6.Enabled = false;
                         buttStp6.Enabled = false;
+                        devRev6.Enabled = false;
                         break;
                     case 7:
                         buttUnl7.Enabled = false;
@@ -254,6 +255,9 @@ namespace WS10MS03A
             int DevNo;
             // Passing false overwrites any existing file instead of appending to it.
             System.IO.StreamWriter file3 = new System.IO.StreamWriter(saveFileDialog1.FileName, false);
+            // Lines end in CR LF on every system: button5_Click stops a field at the CR and then
+            // reads the rest of the line.
+            file3.NewLine = "\r\n";
 
             DevNo = 0;
             // The first line always has ten comma-separated fields. A linked device writes its

@@ -4,6 +4,338 @@ namespace WS10MS03A {
  using System.Windows.Forms;
 
  public partial class Form1 : Form {
+  // Device types: 0 none, 1 reversible motor with speed reading, 2 RGB LED,
+  // 3 single output with no speed reading, 4 motor with speed reading and no reverse.
+  private int[] Type;
+  // One name per type, indexed by Type; at most 10 characters to fit the name box.
+  private string[] devName = { "          ", "DC Motor", "RGB LED", "Lamp", "Fan" };
+  private bool memMode;                // record mode (Memory Start .. Memory End)
+  private int topPtr, nowPtr;          // rows held in cmdList, row being replayed
+  private int timeTick;                // slot polled by this timer1 tick
+  private bool breakFlag;
+  private char[,] cmdList;             // [row, slot digit / command letter / value / seconds]
+  private bool[] devLink, devList, devBusy, cmdIssu;
+  private int[] devPwmi, devRpmi, devPami;           // last readings
+  private int[] devDuty1, devDuty2, devDuty3, minDuty;  // commanded duty (R, G, B on type 2)
+  private System.Net.Sockets.Socket[] Server;
+  private byte[,] Command;             // [slot, code / value / seconds / 0] sent by send_Command
+  private const int Port = 10001;
+  public delegate void Display(byte[] Buffer);
+
+  private void Form1_Load(object sender, EventArgs e) {
+        Type = new int[10];
+        devLink = new bool[10];
+        devList = new bool[10];
+        devBusy = new bool[10];
+        cmdIssu = new bool[10];
+        devPwmi = new int[10];
+        devRpmi = new int[10];
+        devPami = new int[10];
+        devDuty1 = new int[10];
+        devDuty2 = new int[10];
+        devDuty3 = new int[10];
+        minDuty = new int[10];
+        Server = new System.Net.Sockets.Socket[10];
+        Command = new byte[10, 4];
+        cmdList = new char[256, 4];
+  }
+  private int device_Link(int dev, string adr) {  // returns the device type, 0 when it cannot link
+        byte[] outBuf = { 8 /* identify */, 0, 0, 0 };
+        byte[] inBuf = new byte[6];
+        Server[dev] = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork,
+                          System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
+        try {
+            Server[dev].Connect(adr, Port);
+            Server[dev].Send(outBuf, 4, 0);
+            Server[dev].Receive(inBuf, 6, 0);
+            if (inBuf[0] == 0) throw new System.Net.Sockets.SocketException();  // no type: no device
+        } catch (System.Net.Sockets.SocketException) {
+            Server[dev].Close();
+            return 0;
+        }
+        minDuty[dev] = inBuf[1];
+        devLink[dev] = true;
+        devBusy[dev] = false;
+        cmdIssu[dev] = false;
+        devDuty1[dev] = 0; devDuty2[dev] = 0; devDuty3[dev] = 0;
+        devPwmi[dev] = 0; devRpmi[dev] = 0; devPami[dev] = 0;
+        return inBuf[0];
+  }
+  private bool device_Unlink(int dev) {
+        if (devLink[dev] == false) return false;
+        Server[dev].Close();
+        devLink[dev] = false;
+        Type[dev] = 0;
+        return true;
+  }
+  // Messages are [code, value, seconds, 0]: 1 Set, 2 Inc, 3 Dec, 4 Stop, 5 Sync, 8 identify, 9 request data.
+  private void device_Command(int dev, byte code, byte value, byte sec) {  // sent on the next timer1 tick
+        Command[dev, 0] = code;
+        Command[dev, 1] = value;
+        Command[dev, 2] = sec;
+        Command[dev, 3] = 0;
+        cmdIssu[dev] = true;
+  }
+  private void device_Set(int dev, byte duty, byte sec) {  // duty + 128 = reverse on type 1; R on type 2
+        device_Command(dev, 1, duty, sec);
+        if (duty >= 128) devDuty1[dev] = duty - 128;
+        else devDuty1[dev] = duty;
+  }
+  private void device_Inc(int dev, byte step, byte sec) {  // G on type 2
+        device_Command(dev, 2, step, sec);
+        if (Type[dev] == 2) devDuty2[dev] = step;
+        else devDuty1[dev] = Math.Min(devDuty1[dev] + step, 100);
+  }
+  private void device_Dec(int dev, byte step, byte sec) {  // B on type 2
+        device_Command(dev, 3, step, sec);
+        if (Type[dev] == 2) devDuty3[dev] = step;
+        else devDuty1[dev] = Math.Max(devDuty1[dev] - step, 0);
+  }
+  private void device_Stp(int dev) {
+        device_Command(dev, 4, 0, 0);
+        devDuty1[dev] = 0; devDuty2[dev] = 0; devDuty3[dev] = 0;
+  }
+  private void device_Sync(int dev) {
+        device_Command(dev, 5, 0, 0);
+  }
+  private void clear_Disp0() {
+        // Back to the zero captions that device_Link0 shows for the type; zero readings stop the polling.
+        if (Type[0] == 2) { devPwm0.Text = "R 0%"; devRpm0.Text = "G 0%"; devPam0.Text = "B 0%"; }
+        else { devPwm0.Text = "0%"; devRpm0.Text = (Type[0] == 3) ? "No Use" : "0 RPM"; devPam0.Text = "0 mA"; }
+        devPwmi[0] = 0; devRpmi[0] = 0; devPami[0] = 0;
+  }
+  private void buttLnk0_Click(object sender, EventArgs e) {  //  ５ｃ．３２ ［接続］０２
+        device_Link0();
+  }
+  private void device_Link0() {
+        devNam0.Text="          ";  // Fix LabelのBorderStyleは認めよう
+        // A link is tried only for an address with a dot.
+        if (devAdr0.Text.Contains(".")) Type[0] = device_Link(0,devAdr0.Text);  // Linkを１回だけにする処理
+        if (Type[0] != 0) {                   //  Linked
+            devNam0.Text = devName[Type[0]];
+            devAdr0.BackColor = Color.Lime;
+            buttLnk0.Enabled = false;
+            buttUnl0.Enabled = true;
+            buttSet0.Enabled = true;
+            buttInc0.Enabled = true;
+            buttDec0.Enabled = true;
+            buttStp0.Enabled = true;
+            switch(Type[0]) {
+             case 1:
+             case 3:
+             case 4:
+               buttSet0.Text = "Set to";                   //  'Caption よりSize[width]決定
+               buttInc0.Text = "Inc";
+               buttDec0.Text = "Dec";
+               devPwm0.Text = "0%";
+               devPam0.Text = "0 mA";
+               if (Type[0] == 1) {
+                 devRpm0.Text = "0 RPM";
+                 devRev0.Enabled = true;   //  Reverse ON
+               } else {
+                 if (Type[0] == 3) {
+                   devRpm0.Text = "No Use";
+                   devRev0.Enabled = false;  //  Reverse OFF
+                 } else {
+                   devRpm0.Text = "0 RPM";
+                   devRev0.Enabled = false;  //  Reverse OFF
+                 }
+               }
+               break;
+             case 2:
+               buttSet0.Text = "Set R";
+               buttInc0.Text = "Set G";
+               buttDec0.Text = "Set B";
+               devPwm0.Text = "R 0%";
+               devRpm0.Text = "G 0%";
+               devPam0.Text = "B 0%";
+               devRev0.Enabled = false;  //  Reverse OFF
+               break;
+            }
+        } else devNam0.Text="CANT CONCT";
+  }
+  private void buttUnl0_Click(object sender, EventArgs e) {  //  ７ｃ．４０ ［解放］０２
+        if (device_Unlink(0)) device_Unlink0();
+  }
+  private void device_Unlink0() {
+        devNam0.Text="          ";  // Fix LabelのBorderStyleは認めよう
+        devAdr0.BackColor = Color.White;
+        buttLnk0.Enabled = true;
+        buttUnl0.Enabled = false;
+        if (memMode==false) {
+            buttSet0.Enabled = false;
+            buttInc0.Enabled = false;
+            buttDec0.Enabled = false;
+            devRev0.Checked = false;                    //  'Reverse Off
+        }
+        buttStp0.Enabled = false;
+        devRev0.Enabled = false;                    //  'Reverse OFF
+        clear_Disp0();
+  }
+  private void buttSet0_Click(object sender, EventArgs e) {  //  ２ｆ．１８ ［設定］０２
+        // Same recording rule, slot digit '0'. Past 256 rows the click is sent live.
+        if (memMode==true && topPtr<256) {
+            cmdList[topPtr,  0] = '0';
+            cmdList[topPtr,  1] = 'S';
+            // 128 added to the stored output marks reverse.
+            if (devRev0.Checked==true) cmdList[topPtr,  2] = (char)((int)numPwm0.Value+128);
+            else cmdList[topPtr,  2] = (char)((int)numPwm0.Value);
+            cmdList[topPtr,  3] = (char)((int)numSat0.Value);
+            topPtr++; cmdMem.Text = Convert.ToString(topPtr);
+        }else{
+            // The output plus 128 must not exceed 255, or Convert.ToByte throws.
+            if (devRev0.Checked) device_Set(0,Convert.ToByte(numPwm0.Value+128),Convert.ToByte(numSat0.Value));
+            else device_Set(0,Convert.ToByte(numPwm0.Value),Convert.ToByte(numSat0.Value));
+            devRev0.Enabled = false;
+        }
+  }
+  private void buttInc0_Click(object sender, EventArgs e) {  //  ３７．６６ ［増加］０５
+        if (memMode==true && topPtr<256) {
+            cmdList[topPtr,  0] = '0';
+            cmdList[topPtr,  1] = 'I';
+            cmdList[topPtr,  2] = (char)((int)numInc0.Value);
+            cmdList[topPtr,  3] = (char)((int)numIat0.Value);
+            topPtr++; cmdMem.Text = Convert.ToString(topPtr);
+        }else{
+            device_Inc(0,Convert.ToByte(numInc0.Value),Convert.ToByte(numIat0.Value));
+        }
+  }
+  private void buttDec0_Click(object sender, EventArgs e) {  //  ３２．７０ ［減少］０６
+        if (memMode==true && topPtr<256) {
+            cmdList[topPtr,  0] = '0';
+            cmdList[topPtr,  1] = 'D';
+            cmdList[topPtr,  2] = (char)((int)numDec0.Value);
+            cmdList[topPtr,  3] = (char)((int)numDat0.Value);
+            topPtr++; cmdMem.Text = Convert.ToString(topPtr);
+        }else{
+            device_Dec(0,Convert.ToByte(numDec0.Value),Convert.ToByte(numDat0.Value));
+            //  ClearしたdevPwm0などを　Finger_Lupeで/100と*100を行っていたために
+            //  0が　1になり、設定0%のつもりが1%になった。0になった時の処理が必要だろう。
+            //  なので、onTimer prosessでもProScが使われているが、それと同じ方法を取る
+            if (Type[0] != 2 && Type[0] != 3 && devDuty1[0] < minDuty[0]) clear_Disp0();
+        }
+  }
+  private void buttStp0_Click(object sender, EventArgs e) {  //  ２６．６６ ［ｽﾄｯﾌﾟ］０７
+            device_Stp(0);
+            if (Type[0] == 1) devRev0.Enabled = true;
+            clear_Disp0();
+  }
+  private void clear_Disp1() {
+        if (Type[1] == 2) { devPwm1.Text = "R 0%"; devRpm1.Text = "G 0%"; devPam1.Text = "B 0%"; }
+        else { devPwm1.Text = "0%"; devRpm1.Text = (Type[1] == 3) ? "No Use" : "0 RPM"; devPam1.Text = "0 mA"; }
+        devPwmi[1] = 0; devRpmi[1] = 0; devPami[1] = 0;
+  }
+  private void buttLnk1_Click(object sender, EventArgs e) {  //  ５ｃ．３２ ［接続］０２
+        device_Link1();
+  }
+  private void device_Link1() {
+        devNam1.Text="          ";  // Fix LabelのBorderStyleは認めよう
+        // A link is tried only for an address with a dot.
+        if (devAdr1.Text.Contains(".")) Type[1] = device_Link(1,devAdr1.Text);  // Linkを１回だけにする処理
+        if (Type[1] != 0) {                   //  Linked
+            devNam1.Text = devName[Type[1]];
+            devAdr1.BackColor = Color.Lime;
+            buttLnk1.Enabled = false;
+            buttUnl1.Enabled = true;
+            buttSet1.Enabled = true;
+            buttInc1.Enabled = true;
+            buttDec1.Enabled = true;
+            buttStp1.Enabled = true;
+            switch(Type[1]) {
+             case 1:
+             case 3:
+             case 4:
+               buttSet1.Text = "Set to";                   //  'Caption よりSize[width]決定
+               buttInc1.Text = "Inc";
+               buttDec1.Text = "Dec";
+               devPwm1.Text = "0%";
+               devPam1.Text = "0 mA";
+               if (Type[1] == 1) {
+                 devRpm1.Text = "0 RPM";
+                 devRev1.Enabled = true;   //  Reverse ON
+               } else {
+                 if (Type[1] == 3) {
+                   devRpm1.Text = "No Use";
+                   devRev1.Enabled = false;  //  Reverse OFF
+                 } else {
+                   devRpm1.Text = "0 RPM";
+                   devRev1.Enabled = false;  //  Reverse OFF
+                 }
+               }
+               break;
+             case 2:
+               buttSet1.Text = "Set R";
+               buttInc1.Text = "Set G";
+               buttDec1.Text = "Set B";
+               devPwm1.Text = "R 0%";
+               devRpm1.Text = "G 0%";
+               devPam1.Text = "B 0%";
+               devRev1.Enabled = false;  //  Reverse OFF
+               break;
+            }
+        } else devNam1.Text="CANT CONCT";
+  }
+  private void buttUnl1_Click(object sender, EventArgs e) {  //  ７ｃ．４０ ［解放］０２
+        if (device_Unlink(1)) device_Unlink1();
+  }
+  private void device_Unlink1() {
+        devNam1.Text="          ";  // Fix LabelのBorderStyleは認めよう
+        devAdr1.BackColor = Color.White;
+        buttLnk1.Enabled = true;
+        buttUnl1.Enabled = false;
+        if (memMode==false) {
+            buttSet1.Enabled = false;
+            buttInc1.Enabled = false;
+            buttDec1.Enabled = false;
+            devRev1.Checked = false;                    //  'Reverse Off
+        }
+        buttStp1.Enabled = false;
+        devRev1.Enabled = false;                    //  'Reverse OFF
+        clear_Disp1();
+  }
+  private void buttSet1_Click(object sender, EventArgs e) {  //  ２ｆ．１８ ［設定］０２
+        // Same recording rule, slot digit '1'. Past 256 rows the click is sent live.
+        if (memMode==true && topPtr<256) {
+            cmdList[topPtr,  0] = '1';
+            cmdList[topPtr,  1] = 'S';
+            // 128 added to the stored output marks reverse.
+            if (devRev1.Checked==true) cmdList[topPtr,  2] = (char)((int)numPwm1.Value+128);
+            else cmdList[topPtr,  2] = (char)((int)numPwm1.Value);
+            cmdList[topPtr,  3] = (char)((int)numSat1.Value);
+            topPtr++; cmdMem.Text = Convert.ToString(topPtr);
+        }else{
+            // The output plus 128 must not exceed 255, or Convert.ToByte throws.
+            if (devRev1.Checked) device_Set(1,Convert.ToByte(numPwm1.Value+128),Convert.ToByte(numSat1.Value));
+            else device_Set(1,Convert.ToByte(numPwm1.Value),Convert.ToByte(numSat1.Value));
+            devRev1.Enabled = false;
+        }
+  }
+  private void buttInc1_Click(object sender, EventArgs e) {  //  ３７．６６ ［増加］０５
+        if (memMode==true && topPtr<256) {
+            cmdList[topPtr,  0] = '1';
+            cmdList[topPtr,  1] = 'I';
+            cmdList[topPtr,  2] = (char)((int)numInc1.Value);
+            cmdList[topPtr,  3] = (char)((int)numIat1.Value);
+            topPtr++; cmdMem.Text = Convert.ToString(topPtr);
+        }else{
+            device_Inc(1,Convert.ToByte(numInc1.Value),Convert.ToByte(numIat1.Value));
+        }
+  }
+  private void buttDec1_Click(object sender, EventArgs e) {  //  ３２．７０ ［減少］０６
+        if (memMode==true && topPtr<256) {
+            cmdList[topPtr,  0] = '1';
+            cmdList[topPtr,  1] = 'D';
+            cmdList[topPtr,  2] = (char)((int)numDec1.Value);
+            cmdList[topPtr,  3] = (char)((int)numDat1.Value);
+            topPtr++; cmdMem.Text = Convert.ToString(topPtr);
+        }else{
+            device_Dec(1,Convert.ToByte(numDec1.Value),Convert.ToByte(numDat1.Value));
+            //  ClearしたdevPwm1などを　Finger_Lupeで/100と*100を行っていたために
+            //  0が　1になり、設定0%のつもりが1%になった。0になった時の処理が必要だろう。
+            //  なので、onTimer prosessでもProScが使われているが、それと同じ方法を取る
+            if (Type[1] != 2 && Type[1] != 3 && devDuty1[1] < minDuty[1]) clear_Disp1();
+        }
+  }
   private void buttStp1_Click(object sender,EventArgs e) {  // ５ｆ．３４ ［停止］０１
             device_Stp(1);
             // Only type 1 may reverse, so only it gets the reverse box back after stopping.
@@ -11,6 +343,9 @@ namespace WS10MS03A {
             clear_Disp1();
   }
   private void clear_Disp2() {
+        if (Type[2] == 2) { devPwm2.Text = "R 0%"; devRpm2.Text = "G 0%"; devPam2.Text = "B 0%"; }
+        else { devPwm2.Text = "0%"; devRpm2.Text = (Type[2] == 3) ? "No Use" : "0 RPM"; devPam2.Text = "0 mA"; }
+        devPwmi[2] = 0; devRpmi[2] = 0; devPami[2] = 0;
   }
   private void buttLnk2_Click(object sender, EventArgs e) {  //  ５ｃ．３２ ［接続］０２
         device_Link2();
@@ -164,6 +499,9 @@ namespace WS10MS03A {
             clear_Disp2();
   }
   private void clear_Disp3() {
+        if (Type[3] == 2) { devPwm3.Text = "R 0%"; devRpm3.Text = "G 0%"; devPam3.Text = "B 0%"; }
+        else { devPwm3.Text = "0%"; devRpm3.Text = (Type[3] == 3) ? "No Use" : "0 RPM"; devPam3.Text = "0 mA"; }
+        devPwmi[3] = 0; devRpmi[3] = 0; devPami[3] = 0;
   }
   private void buttLnk3_Click(object sender, EventArgs e) {  //  ５ｃ．３２ ［接続］０２
         device_Link3();
@@ -286,6 +624,9 @@ namespace WS10MS03A {
             clear_Disp3();
   }
   private void clear_Disp4() {
+        if (Type[4] == 2) { devPwm4.Text = "R 0%"; devRpm4.Text = "G 0%"; devPam4.Text = "B 0%"; }
+        else { devPwm4.Text = "0%"; devRpm4.Text = (Type[4] == 3) ? "No Use" : "0 RPM"; devPam4.Text = "0 mA"; }
+        devPwmi[4] = 0; devRpmi[4] = 0; devPami[4] = 0;
   }
   private void buttLnk4_Click(object sender, EventArgs e) {  //  ５ｃ．３２ ［接続］０２
         device_Link4();
@@ -404,6 +745,9 @@ namespace WS10MS03A {
             clear_Disp4();
   }
   private void clear_Disp5() {
+        if (Type[5] == 2) { devPwm5.Text = "R 0%"; devRpm5.Text = "G 0%"; devPam5.Text = "B 0%"; }
+        else { devPwm5.Text = "0%"; devRpm5.Text = (Type[5] == 3) ? "No Use" : "0 RPM"; devPam5.Text = "0 mA"; }
+        devPwmi[5] = 0; devRpmi[5] = 0; devPami[5] = 0;
   }
   private void buttLnk5_Click(object sender, EventArgs e) {  //  ５ｃ．３２ ［接続］０２
         device_Link5();
@@ -520,6 +864,9 @@ namespace WS10MS03A {
             clear_Disp5();
   }
   private void clear_Disp6() {
+        if (Type[6] == 2) { devPwm6.Text = "R 0%"; devRpm6.Text = "G 0%"; devPam6.Text = "B 0%"; }
+        else { devPwm6.Text = "0%"; devRpm6.Text = (Type[6] == 3) ? "No Use" : "0 RPM"; devPam6.Text = "0 mA"; }
+        devPwmi[6] = 0; devRpmi[6] = 0; devPami[6] = 0;
   }
   private void buttLnk6_Click(object sender, EventArgs e) {  //  ５ｃ．３２ ［接続］０２
         device_Link6();
@@ -636,6 +983,9 @@ namespace WS10MS03A {
             clear_Disp6();
   }
   private void clear_Disp7() {
+        if (Type[7] == 2) { devPwm7.Text = "R 0%"; devRpm7.Text = "G 0%"; devPam7.Text = "B 0%"; }
+        else { devPwm7.Text = "0%"; devRpm7.Text = (Type[7] == 3) ? "No Use" : "0 RPM"; devPam7.Text = "0 mA"; }
+        devPwmi[7] = 0; devRpmi[7] = 0; devPami[7] = 0;
   }
   private void buttLnk7_Click(object sender, EventArgs e) {  //  ５ｃ．３２ ［接続］０２
         device_Link7();
@@ -752,6 +1102,9 @@ namespace WS10MS03A {
             clear_Disp7();
   }
   private void clear_Disp8() {
+        if (Type[8] == 2) { devPwm8.Text = "R 0%"; devRpm8.Text = "G 0%"; devPam8.Text = "B 0%"; }
+        else { devPwm8.Text = "0%"; devRpm8.Text = (Type[8] == 3) ? "No Use" : "0 RPM"; devPam8.Text = "0 mA"; }
+        devPwmi[8] = 0; devRpmi[8] = 0; devPami[8] = 0;
   }
   private void buttLnk8_Click(object sender, EventArgs e) {  //  ５ｃ．３２ ［接続］０２
         device_Link8();
