@@ -108,8 +108,7 @@ namespace DeviceStub
                         if (n == 0) return;
                         got += n;
                     }
-                    byte[] answer;
-                    lock (this) answer = Handle(msg[0], msg[1], msg[2]);
+                    byte[] answer = Handle(msg[0], msg[1], msg[2]);
                     Console.WriteLine("type {0} got [{1}, {2}, {3}, {4}]", type, msg[0], msg[1], msg[2], msg[3]);
                     if (answer != null) s.Send(answer);
                 }
