@@ -12,7 +12,7 @@ namespace WS10MS03A
         private void buttInc8_Click(object sender, EventArgs e)
         {
             // In record mode the command is stored instead of sent; once 256 entries are held the
-            // check fails and the button sends live.
+            // click is dropped.
             if (memMode && topPtr < 256)
             {
                 cmdList[topPtr, 0] = '8';
@@ -28,6 +28,9 @@ namespace WS10MS03A
                 cmdMem.Text = Convert.ToString(topPtr);
                 return;                
             }
+
+            if (memMode)
+                return;
 
             device_Inc(8, Convert.ToByte(numInc8.Value), Convert.ToByte(numIat8.Value));
         }
@@ -46,6 +49,9 @@ namespace WS10MS03A
                 cmdMem.Text = Convert.ToString(topPtr);
                 return;
             }
+
+            if (memMode)
+                return;
 
             device_Dec(8, Convert.ToByte(numDec8.Value), Convert.ToByte(numDat8.Value));
 
@@ -220,6 +226,9 @@ namespace WS10MS03A
                 return;
             }
 
+            if (memMode)
+                return;
+
             if (devRev9.Checked)
                 device_Set(9, Convert.ToByte(numPwm9.Value + 128), Convert.ToByte(numSat9.Value));
             else
@@ -246,6 +255,9 @@ namespace WS10MS03A
                 return;
             }
 
+            if (memMode)
+                return;
+
             device_Inc(9, Convert.ToByte(numInc9.Value), Convert.ToByte(numIat9.Value));
         }
 
@@ -263,6 +275,9 @@ namespace WS10MS03A
                 cmdMem.Text = Convert.ToString(topPtr);
                 return;
             }
+
+            if (memMode)
+                return;
 
             device_Dec(9, Convert.ToByte(numDec9.Value), Convert.ToByte(numDat9.Value));
 
@@ -863,8 +878,8 @@ namespace WS10MS03A
                     (Type[timeTick] == 2 && devDuty3[timeTick] >= minDuty[timeTick]) ||
                     (Type[timeTick] == 2 && devPami[timeTick] > 0))
                 {
-                    // devBusy is set before the request so a re-entrant tick for this slot is
-                    // skipped while the request is being sent.
+                    // devBusy is set before the request so this slot is not polled again until
+                    // DisplayTextN has shown the reply.
                     devBusy[timeTick] = true;
 
                     // request data
@@ -936,14 +951,13 @@ namespace WS10MS03A
                         // device answers and would otherwise freeze the UI.
                         thHilo3[timeTick].Start();
 
-                        // devBusy is cleared right after the thread starts, not when data arrives;
-                        // DisplayTextN clears it again once a reply is shown.
-                        devBusy[timeTick] = false;
-
                         
                     }
                     catch (SocketException a)
                     {
+                        // No request went out, so no reply will clear devBusy: the next round
+                        // polls this slot again.
+                        devBusy[timeTick] = false;
                     }
                 }
             }

@@ -318,8 +318,8 @@ namespace WS10MS03A
                         break;
                 }
                 // Pause rows have '*' in the duty and time columns. Device rows store these values
-                // as numbers.
-                if (cmdList[I, 2] == '*')
+                // as numbers, so a value of 42, the code of '*', is written as a number too.
+                if (cmdList[I, 0] == '*')
                 {
                     file3.Write("*,");
                 }
@@ -327,7 +327,7 @@ namespace WS10MS03A
                 {
                     file3.Write((int)cmdList[I, 2] + ",");
                 }
-                if (cmdList[I, 3] == '*')
+                if (cmdList[I, 0] == '*')
                 {
                     file3.WriteLine("*");
                 }
@@ -340,7 +340,7 @@ namespace WS10MS03A
         }
         private void button5_Click(object sender, EventArgs e)
         {
-            char[] ss = new char[20];
+            char[] ss = new char[21];
             char z;
             int DevNo, I, J;
             System.IO.StreamReader file2 = new System.IO.StreamReader(openFileDialog1.FileName);
@@ -377,34 +377,34 @@ namespace WS10MS03A
                     switch (DevNo)
                     {
                         case 0:
-                            devAdr0.Text = new string(ss);
+                            devAdr0.Text = new string(ss, 0, J);
                             break;
                         case 1:
-                            devAdr1.Text = new string(ss);
+                            devAdr1.Text = new string(ss, 0, J);
                             break;
                         case 2:
-                            devAdr2.Text = new string(ss);
+                            devAdr2.Text = new string(ss, 0, J);
                             break;
                         case 3:
-                            devAdr3.Text = new string(ss);
+                            devAdr3.Text = new string(ss, 0, J);
                             break;
                         case 4:
-                            devAdr4.Text = new string(ss);
+                            devAdr4.Text = new string(ss, 0, J);
                             break;
                         case 5:
-                            devAdr5.Text = new string(ss);
+                            devAdr5.Text = new string(ss, 0, J);
                             break;
                         case 6:
-                            devAdr6.Text = new string(ss);
+                            devAdr6.Text = new string(ss, 0, J);
                             break;
                         case 7:
-                            devAdr7.Text = new string(ss);
+                            devAdr7.Text = new string(ss, 0, J);
                             break;
                         case 8:
-                            devAdr8.Text = new string(ss);
+                            devAdr8.Text = new string(ss, 0, J);
                             break;
                         case 9:
-                            devAdr9.Text = new string(ss);
+                            devAdr9.Text = new string(ss, 0, J);
                             break;
                     }
                 }
@@ -504,6 +504,7 @@ namespace WS10MS03A
         private void button11_Click(object sender, EventArgs e)  // 自動運転
         {
             nowPtr = 0;
+            breakFlag = false;
             // The first tick comes after 10 ms so replay starts almost at once. Later intervals
             // are set per step in timer2_Tick.
             timer2.Interval = 10;
@@ -525,8 +526,9 @@ namespace WS10MS03A
             // restarts at the bottom only when the run continues.
             timer2.Stop();
             // With looping off the run ends once nowPtr reaches topPtr. That last tick sends
-            // nothing, so the final step still gets its full wait before the run stops.
-            if (checkBox1.Checked == true || nowPtr < topPtr)
+            // nothing, so the final step still gets its full wait before the run stops. An empty
+            // list ends at once, with looping on too.
+            if ((checkBox1.Checked == true && topPtr > 0) || nowPtr < topPtr)
             {
                 CycTime = 200;
                 // With looping on, reaching the end wraps back to the first row and starts another

@@ -173,7 +173,7 @@ namespace WS10MS03A {
         clear_Disp0();
   }
   private void buttSet0_Click(object sender, EventArgs e) {  //  ２ｆ．１８ ［設定］０２
-        // Same recording rule, slot digit '0'. Past 256 rows the click is sent live.
+        // Same recording rule, slot digit '0'. Past 256 rows the click is dropped.
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '0';
             cmdList[topPtr,  1] = 'S';
@@ -182,7 +182,7 @@ namespace WS10MS03A {
             else cmdList[topPtr,  2] = (char)((int)numPwm0.Value);
             cmdList[topPtr,  3] = (char)((int)numSat0.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             // The output plus 128 must not exceed 255, or Convert.ToByte throws.
             if (devRev0.Checked) device_Set(0,Convert.ToByte(numPwm0.Value+128),Convert.ToByte(numSat0.Value));
             else device_Set(0,Convert.ToByte(numPwm0.Value),Convert.ToByte(numSat0.Value));
@@ -196,7 +196,7 @@ namespace WS10MS03A {
             cmdList[topPtr,  2] = (char)((int)numInc0.Value);
             cmdList[topPtr,  3] = (char)((int)numIat0.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             device_Inc(0,Convert.ToByte(numInc0.Value),Convert.ToByte(numIat0.Value));
         }
   }
@@ -207,7 +207,7 @@ namespace WS10MS03A {
             cmdList[topPtr,  2] = (char)((int)numDec0.Value);
             cmdList[topPtr,  3] = (char)((int)numDat0.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             device_Dec(0,Convert.ToByte(numDec0.Value),Convert.ToByte(numDat0.Value));
             //  ClearしたdevPwm0などを　Finger_Lupeで/100と*100を行っていたために
             //  0が　1になり、設定0%のつもりが1%になった。0になった時の処理が必要だろう。
@@ -294,7 +294,7 @@ namespace WS10MS03A {
         clear_Disp1();
   }
   private void buttSet1_Click(object sender, EventArgs e) {  //  ２ｆ．１８ ［設定］０２
-        // Same recording rule, slot digit '1'. Past 256 rows the click is sent live.
+        // Same recording rule, slot digit '1'. Past 256 rows the click is dropped.
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '1';
             cmdList[topPtr,  1] = 'S';
@@ -303,7 +303,7 @@ namespace WS10MS03A {
             else cmdList[topPtr,  2] = (char)((int)numPwm1.Value);
             cmdList[topPtr,  3] = (char)((int)numSat1.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             // The output plus 128 must not exceed 255, or Convert.ToByte throws.
             if (devRev1.Checked) device_Set(1,Convert.ToByte(numPwm1.Value+128),Convert.ToByte(numSat1.Value));
             else device_Set(1,Convert.ToByte(numPwm1.Value),Convert.ToByte(numSat1.Value));
@@ -317,7 +317,7 @@ namespace WS10MS03A {
             cmdList[topPtr,  2] = (char)((int)numInc1.Value);
             cmdList[topPtr,  3] = (char)((int)numIat1.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             device_Inc(1,Convert.ToByte(numInc1.Value),Convert.ToByte(numIat1.Value));
         }
   }
@@ -328,7 +328,7 @@ namespace WS10MS03A {
             cmdList[topPtr,  2] = (char)((int)numDec1.Value);
             cmdList[topPtr,  3] = (char)((int)numDat1.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             device_Dec(1,Convert.ToByte(numDec1.Value),Convert.ToByte(numDat1.Value));
             //  ClearしたdevPwm1などを　Finger_Lupeで/100と*100を行っていたために
             //  0が　1になり、設定0%のつもりが1%になった。0になった時の処理が必要だろう。
@@ -434,8 +434,7 @@ namespace WS10MS03A {
   private void buttSet2_Click(object sender, EventArgs e) {  //  ２ｆ．１８ ［設定］０２
         // In record mode the click is stored as one four-character row of cmdList instead of being
         // sent: slot digit, command letter 'S', output value, time value. Only 256 rows fit. Once
-        // topPtr reaches 256 this test fails and the click goes to the live branch, so it is sent
-        // to the device instead.
+        // topPtr reaches 256 the click is dropped: in record mode nothing is sent to the device.
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '2';
             cmdList[topPtr,  1] = 'S';
@@ -450,7 +449,7 @@ namespace WS10MS03A {
             // topPtr counts stored rows and is shown in cmdMem, so the label always shows the next
             // free row.
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             // Convert.ToByte throws OverflowException above 255. With reverse added, numPwm2 must
             // stay at 127 or less, and numSat2 at 255 or less.
             if (devRev2.Checked) device_Set(2,Convert.ToByte(numPwm2.Value+128),Convert.ToByte(numSat2.Value));
@@ -469,7 +468,7 @@ namespace WS10MS03A {
             cmdList[topPtr,  2] = (char)((int)numInc2.Value);
             cmdList[topPtr,  3] = (char)((int)numIat2.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             // Both values go through Convert.ToByte, so each must lie within 0 to 255.
             device_Inc(2,Convert.ToByte(numInc2.Value),Convert.ToByte(numIat2.Value));
         }
@@ -482,7 +481,7 @@ namespace WS10MS03A {
             cmdList[topPtr,  2] = (char)((int)numDec2.Value);
             cmdList[topPtr,  3] = (char)((int)numDat2.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             // Both values go through Convert.ToByte, so each must lie within 0 to 255.
             device_Dec(2,Convert.ToByte(numDec2.Value),Convert.ToByte(numDat2.Value));
             //  ClearしたdevPwm2などを　Finger_Lupeで/100と*100を行っていたために
@@ -575,7 +574,7 @@ namespace WS10MS03A {
   }
   private void buttSet3_Click(object sender, EventArgs e) {  //  ２ｆ．１８ ［設定］０２
         // Same recording rule as slot 2, with '3' as the slot digit. Past 256 rows the click is
-        // sent live.
+        // dropped.
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '3';
             cmdList[topPtr,  1] = 'S';
@@ -585,7 +584,7 @@ namespace WS10MS03A {
             else cmdList[topPtr,  2] = (char)((int)numPwm3.Value);
             cmdList[topPtr,  3] = (char)((int)numSat3.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             // The output plus 128 must not exceed 255, or Convert.ToByte throws.
             if (devRev3.Checked) device_Set(3,Convert.ToByte(numPwm3.Value+128),Convert.ToByte(numSat3.Value));
             else device_Set(3,Convert.ToByte(numPwm3.Value),Convert.ToByte(numSat3.Value));
@@ -599,7 +598,7 @@ namespace WS10MS03A {
             cmdList[topPtr,  2] = (char)((int)numInc3.Value);
             cmdList[topPtr,  3] = (char)((int)numIat3.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             device_Inc(3,Convert.ToByte(numInc3.Value),Convert.ToByte(numIat3.Value));
         }
   }
@@ -610,7 +609,7 @@ namespace WS10MS03A {
             cmdList[topPtr,  2] = (char)((int)numDec3.Value);
             cmdList[topPtr,  3] = (char)((int)numDat3.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             device_Dec(3,Convert.ToByte(numDec3.Value),Convert.ToByte(numDat3.Value));
             //  ClearしたdevPwm3などを　Finger_Lupeで/100と*100を行っていたために
             //  0が　1になり、設定0%のつもりが1%になった。0になった時の処理が必要だろう。
@@ -697,7 +696,7 @@ namespace WS10MS03A {
         clear_Disp4();
   }
   private void buttSet4_Click(object sender, EventArgs e) {  //  ２ｆ．１８ ［設定］０２
-        // Same recording rule, slot digit '4'. Past 256 rows the click is sent live.
+        // Same recording rule, slot digit '4'. Past 256 rows the click is dropped.
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '4';
             cmdList[topPtr,  1] = 'S';
@@ -706,7 +705,7 @@ namespace WS10MS03A {
             else cmdList[topPtr,  2] = (char)((int)numPwm4.Value);
             cmdList[topPtr,  3] = (char)((int)numSat4.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             // The output plus 128 must not exceed 255, or Convert.ToByte throws.
             if (devRev4.Checked) device_Set(4,Convert.ToByte(numPwm4.Value+128),Convert.ToByte(numSat4.Value));
             else device_Set(4,Convert.ToByte(numPwm4.Value),Convert.ToByte(numSat4.Value));
@@ -720,7 +719,7 @@ namespace WS10MS03A {
             cmdList[topPtr,  2] = (char)((int)numInc4.Value);
             cmdList[topPtr,  3] = (char)((int)numIat4.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             device_Inc(4,Convert.ToByte(numInc4.Value),Convert.ToByte(numIat4.Value));
         }
   }
@@ -731,7 +730,7 @@ namespace WS10MS03A {
             cmdList[topPtr,  2] = (char)((int)numDec4.Value);
             cmdList[topPtr,  3] = (char)((int)numDat4.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             device_Dec(4,Convert.ToByte(numDec4.Value),Convert.ToByte(numDat4.Value));
             //  ClearしたdevPwm4などを　Finger_Lupeで/100と*100を行っていたために
             //  0が　1になり、設定0%のつもりが1%になった。0になった時の処理が必要だろう。
@@ -817,7 +816,7 @@ namespace WS10MS03A {
         clear_Disp5();
   }
   private void buttSet5_Click(object sender, EventArgs e) {  //  ２ｆ．１８ ［設定］０２
-        // Same recording rule, slot digit '5'. Past 256 rows the click is sent live.
+        // Same recording rule, slot digit '5'. Past 256 rows the click is dropped.
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '5';
             cmdList[topPtr,  1] = 'S';
@@ -825,7 +824,7 @@ namespace WS10MS03A {
             else cmdList[topPtr,  2] = (char)((int)numPwm5.Value);
             cmdList[topPtr,  3] = (char)((int)numSat5.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             // The output plus 128 must not exceed 255, or Convert.ToByte throws.
             if (devRev5.Checked) device_Set(5,Convert.ToByte(numPwm5.Value+128),Convert.ToByte(numSat5.Value));
             else device_Set(5,Convert.ToByte(numPwm5.Value),Convert.ToByte(numSat5.Value));
@@ -839,7 +838,7 @@ namespace WS10MS03A {
             cmdList[topPtr,  2] = (char)((int)numInc5.Value);
             cmdList[topPtr,  3] = (char)((int)numIat5.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             device_Inc(5,Convert.ToByte(numInc5.Value),Convert.ToByte(numIat5.Value));
         }
   }
@@ -850,7 +849,7 @@ namespace WS10MS03A {
             cmdList[topPtr,  2] = (char)((int)numDec5.Value);
             cmdList[topPtr,  3] = (char)((int)numDat5.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             device_Dec(5,Convert.ToByte(numDec5.Value),Convert.ToByte(numDat5.Value));
             //  ClearしたdevPwm5などを　Finger_Lupeで/100と*100を行っていたために
             //  0が　1になり、設定0%のつもりが1%になった。0になった時の処理が必要だろう。
@@ -936,7 +935,7 @@ namespace WS10MS03A {
         clear_Disp6();
   }
   private void buttSet6_Click(object sender, EventArgs e) {  //  ２ｆ．１８ ［設定］０２
-        // Same recording rule, slot digit '6'. Past 256 rows the click is sent live.
+        // Same recording rule, slot digit '6'. Past 256 rows the click is dropped.
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '6';
             cmdList[topPtr,  1] = 'S';
@@ -944,7 +943,7 @@ namespace WS10MS03A {
             else cmdList[topPtr,  2] = (char)((int)numPwm6.Value);
             cmdList[topPtr,  3] = (char)((int)numSat6.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             // The output plus 128 must not exceed 255, or Convert.ToByte throws.
             if (devRev6.Checked) device_Set(6,Convert.ToByte(numPwm6.Value+128),Convert.ToByte(numSat6.Value));
             else device_Set(6,Convert.ToByte(numPwm6.Value),Convert.ToByte(numSat6.Value));
@@ -958,7 +957,7 @@ namespace WS10MS03A {
             cmdList[topPtr,  2] = (char)((int)numInc6.Value);
             cmdList[topPtr,  3] = (char)((int)numIat6.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             device_Inc(6,Convert.ToByte(numInc6.Value),Convert.ToByte(numIat6.Value));
         }
   }
@@ -969,7 +968,7 @@ namespace WS10MS03A {
             cmdList[topPtr,  2] = (char)((int)numDec6.Value);
             cmdList[topPtr,  3] = (char)((int)numDat6.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             device_Dec(6,Convert.ToByte(numDec6.Value),Convert.ToByte(numDat6.Value));
             //  ClearしたdevPwm6などを　Finger_Lupeで/100と*100を行っていたために
             //  0が　1になり、設定0%のつもりが1%になった。0になった時の処理が必要だろう。
@@ -1055,7 +1054,7 @@ namespace WS10MS03A {
         clear_Disp7();
   }
   private void buttSet7_Click(object sender, EventArgs e) {  //  ２ｆ．１８ ［設定］０２
-        // Same recording rule, slot digit '7'. Past 256 rows the click is sent live.
+        // Same recording rule, slot digit '7'. Past 256 rows the click is dropped.
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '7';
             cmdList[topPtr,  1] = 'S';
@@ -1063,7 +1062,7 @@ namespace WS10MS03A {
             else cmdList[topPtr,  2] = (char)((int)numPwm7.Value);
             cmdList[topPtr,  3] = (char)((int)numSat7.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             // The output plus 128 must not exceed 255, or Convert.ToByte throws.
             if (devRev7.Checked) device_Set(7,Convert.ToByte(numPwm7.Value+128),Convert.ToByte(numSat7.Value));
             else device_Set(7,Convert.ToByte(numPwm7.Value),Convert.ToByte(numSat7.Value));
@@ -1077,7 +1076,7 @@ namespace WS10MS03A {
             cmdList[topPtr,  2] = (char)((int)numInc7.Value);
             cmdList[topPtr,  3] = (char)((int)numIat7.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             device_Inc(7,Convert.ToByte(numInc7.Value),Convert.ToByte(numIat7.Value));
         }
   }
@@ -1088,7 +1087,7 @@ namespace WS10MS03A {
             cmdList[topPtr,  2] = (char)((int)numDec7.Value);
             cmdList[topPtr,  3] = (char)((int)numDat7.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             device_Dec(7,Convert.ToByte(numDec7.Value),Convert.ToByte(numDat7.Value));
             //  ClearしたdevPwm7などを　Finger_Lupeで/100と*100を行っていたために
             //  0が　1になり、設定0%のつもりが1%になった。0になった時の処理が必要だろう。
@@ -1177,7 +1176,7 @@ namespace WS10MS03A {
         clear_Disp8();
   }
   private void buttSet8_Click(object sender, EventArgs e) {  //  ２ｆ．１８ ［設定］０２
-        // Same recording rule, slot digit '8'. Past 256 rows the click is sent live.
+        // Same recording rule, slot digit '8'. Past 256 rows the click is dropped.
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '8';
             cmdList[topPtr,  1] = 'S';
@@ -1185,7 +1184,7 @@ namespace WS10MS03A {
             else cmdList[topPtr,  2] = (char)((int)numPwm8.Value);
             cmdList[topPtr,  3] = (char)((int)numSat8.Value);
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
-        }else{
+        }else if (memMode==false) {
             // The output plus 128 must not exceed 255, or Convert.ToByte throws.
             if (devRev8.Checked) device_Set(8,Convert.ToByte(numPwm8.Value+128),Convert.ToByte(numSat8.Value));
             else device_Set(8,Convert.ToByte(numPwm8.Value),Convert.ToByte(numSat8.Value));

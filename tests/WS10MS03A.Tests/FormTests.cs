@@ -212,22 +212,22 @@ namespace WS10MS03A.Tests
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".csv");
             using (var ui = new Ui())
             {
-                ui.Link(0, M); ui.Link(1, L);
+                ui.Link(0, M); ui.Link(1, L); ui.Link(6, M);
                 ui.C<CheckBox>("devRev0").Checked = true;
                 ui.Click("button8");                                  // Memory Start
                 Assert.False(ui.Enabled("devRev0") || ui.Enabled("devRev6"));
                 ui.Set(0, 30, reverse: true);
                 ui.Num("numUd1", 1); ui.Click("button9");             // Insert Delay 1 s
                 ui.Num("numInc0", 10); ui.Num("numIat0", 0); ui.Click("buttInc0");
-                ui.Set(1, 30);
+                ui.Set(1, 42);                                        // 42 is the code of '*'
                 ui.Click("button10");                                 // Memory End
                 Assert.Equal("4", ui.Text("cmdMem"));
                 Assert.Equal("0%", ui.Text("devPwm0"));               // recorded, not sent
                 ((SaveFileDialog)ui.Field("saveFileDialog1")).FileName = file;
                 ui.Handler("button7_Click");                          // Save To File
             }
-            Assert.Equal(new[] { "127.0.0.1,127.0.0.2,*,*,*,*,*,*,*,*", "Device,Command,Duty,AtTime",
-                                 "0,Set,158,0", "*,1,*,*", "0,Inc,10,0", "1,Set,30,0" },
+            Assert.Equal(new[] { "127.0.0.1,127.0.0.2,*,*,*,*,127.0.0.1,*,*,*", "Device,Command,Duty,AtTime",
+                                 "0,Set,158,0", "*,1,*,*", "0,Inc,10,0", "1,Set,42,0" },
                          File.ReadAllLines(file));
 
             using (var ui = new Ui())
@@ -244,7 +244,7 @@ namespace WS10MS03A.Tests
 
                 ui.Click("button11");                                 // Execute
                 ui.Shows("devPwm0", "R 40%");
-                ui.Shows("devPwm1", "R 30%");
+                ui.Shows("devPwm1", "R 42%");
                 ui.Until(() => ui.C<Button>("button11").BackColor == Color.GreenYellow, "run ends");
 
                 ui.C<CheckBox>("checkBox1").Checked = true;           // Repeat
@@ -260,7 +260,7 @@ namespace WS10MS03A.Tests
         }
 
         [Fact]
-        public void A_full_list_sends_the_click_live()
+        public void A_full_list_drops_the_click()
         {
             using (var ui = new Ui())
             {
@@ -270,7 +270,8 @@ namespace WS10MS03A.Tests
                 Assert.Equal("256", ui.Text("cmdMem"));
                 ui.Set(0, 40);
                 Assert.Equal("256", ui.Text("cmdMem"));
-                ui.Shows("devPwm0", "F 40%");
+                ui.Pump(1500);
+                Assert.Equal("0%", ui.Text("devPwm0"));  // not sent live either
             }
         }
 
