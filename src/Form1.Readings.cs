@@ -300,18 +300,17 @@ namespace WS10MS03A
         public void DataInput0(int devNum)
         {
             byte[] inBuf = new byte[6];
-            int rv;
 
             try
             {
                 // Reads one six-byte reply on the worker thread; a socket error drops this reading
                 // silently and leaves devBusy as it was.
-                rv = Server[devNum].Receive(inBuf, 6, 0);
+                Server[devNum].Receive(inBuf, 6, 0);
                 Display w = DisplayText0;
                 // Labels belong to the UI thread, so the display is marshalled through Invoke.
                 this.Invoke(w, inBuf);
             }
-            catch (SocketException a)
+            catch (SocketException)
             {
             }
         }
@@ -361,15 +360,14 @@ namespace WS10MS03A
         public void DataInput1(int devNum)
         {
             byte[] inBuf = new byte[6];
-            int rv;
 
             try
             {
-                rv = Server[devNum].Receive(inBuf, 6, 0);
+                Server[devNum].Receive(inBuf, 6, 0);
                 Display w = DisplayText1;
                 this.Invoke(w, inBuf);
             }
-            catch (SocketException a)
+            catch (SocketException)
             {
             }
         }
@@ -413,15 +411,14 @@ namespace WS10MS03A
         public void DataInput2(int devNum)
         {
             byte[] inBuf = new byte[6];
-            int rv;
 
             try
             {
-                rv = Server[devNum].Receive(inBuf, 6, 0);
+                Server[devNum].Receive(inBuf, 6, 0);
                 Display w = DisplayText2;
                 this.Invoke(w, inBuf);
             }
-            catch (SocketException a)
+            catch (SocketException)
             {
             }
         }
@@ -465,15 +462,14 @@ namespace WS10MS03A
         public void DataInput3(int devNum)
         {
             byte[] inBuf = new byte[6];
-            int rv;
 
             try
             {
-                rv = Server[devNum].Receive(inBuf, 6, 0);
+                Server[devNum].Receive(inBuf, 6, 0);
                 Display w = DisplayText3;
                 this.Invoke(w, inBuf);
             }
-            catch (SocketException a)
+            catch (SocketException)
             {
             }
         }
@@ -517,15 +513,14 @@ namespace WS10MS03A
         public void DataInput4(int devNum)
         {
             byte[] inBuf = new byte[6];
-            int rv;
 
             try
             {
-                rv = Server[devNum].Receive(inBuf, 6, 0);
+                Server[devNum].Receive(inBuf, 6, 0);
                 Display w = DisplayText4;
                 this.Invoke(w, inBuf);
             }
-            catch (SocketException a)
+            catch (SocketException)
             {
             }
         }
@@ -569,15 +564,14 @@ namespace WS10MS03A
         public void DataInput5(int devNum)
         {
             byte[] inBuf = new byte[6];
-            int rv;
 
             try
             {
-                rv = Server[devNum].Receive(inBuf, 6, 0);
+                Server[devNum].Receive(inBuf, 6, 0);
                 Display w = DisplayText5;
                 this.Invoke(w, inBuf);
             }
-            catch (SocketException a)
+            catch (SocketException)
             {
             }
         }
@@ -621,15 +615,14 @@ namespace WS10MS03A
         public void DataInput6(int devNum)
         {
             byte[] inBuf = new byte[6];
-            int rv;
 
             try
             {
-                rv = Server[devNum].Receive(inBuf, 6, 0);
+                Server[devNum].Receive(inBuf, 6, 0);
                 Display w = DisplayText6;
                 this.Invoke(w, inBuf);
             }
-            catch (SocketException a)
+            catch (SocketException)
             {
             }
         }
@@ -673,15 +666,14 @@ namespace WS10MS03A
         public void DataInput7(int devNum)
         {
             byte[] inBuf = new byte[6];
-            int rv;
 
             try
             {
-                rv = Server[devNum].Receive(inBuf, 6, 0);
+                Server[devNum].Receive(inBuf, 6, 0);
                 Display w = DisplayText7;
                 this.Invoke(w, inBuf);
             }
-            catch (SocketException a)
+            catch (SocketException)
             {
             }
         }
@@ -725,15 +717,14 @@ namespace WS10MS03A
         public void DataInput8(int devNum)
         {
             byte[] inBuf = new byte[6];
-            int rv;
 
             try
             {
-                rv = Server[devNum].Receive(inBuf, 6, 0);
+                Server[devNum].Receive(inBuf, 6, 0);
                 Display w = DisplayText8;
                 this.Invoke(w, inBuf);
             }
-            catch (SocketException a)
+            catch (SocketException)
             {
             }
         }
@@ -777,15 +768,14 @@ namespace WS10MS03A
         public void DataInput9(int devNum)
         {
             byte[] inBuf = new byte[6];
-            int rv;
 
             try
             {
-                rv = Server[devNum].Receive(inBuf, 6, 0);
+                Server[devNum].Receive(inBuf, 6, 0);
                 Display w = DisplayText9;
                 this.Invoke(w, inBuf);
             }
-            catch (SocketException a)
+            catch (SocketException)
             {
             }
         }
@@ -832,7 +822,6 @@ namespace WS10MS03A
         private void send_Command(int timeTick)
         {
             byte[] outBuf = new byte[4];
-            int rv;
 
             for (int device = 0; device < 10; device++)
             {
@@ -844,10 +833,10 @@ namespace WS10MS03A
                         outBuf[1] = Command[device, 1];
                         outBuf[2] = Command[device, 2];
                         outBuf[3] = Command[device, 3];
-                        rv = Server[device].Send(outBuf, 4, 0);
+                        Server[device].Send(outBuf, 4, 0);
                         
                     }
-                    catch (SocketException e)
+                    catch (SocketException)
                     { }
                     // The pending flag is cleared even when Send throws, so a failed command is
                     // dropped rather than retried.
@@ -953,7 +942,7 @@ namespace WS10MS03A
 
                         
                     }
-                    catch (SocketException a)
+                    catch (SocketException)
                     {
                         // No request went out, so no reply will clear devBusy: the next round
                         // polls this slot again.
