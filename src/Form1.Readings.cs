@@ -16,8 +16,8 @@ namespace WS10MS03A
             if (memMode && topPtr < 256)
             {
                 cmdList[topPtr, 0] = '8';
-                // Column 1 holds the command letter code: 73 for Inc, 68 for Dec, 83 for Set.
-                cmdList[topPtr, 1] = (char)73;
+                // Column 1 holds the command letter: 'I' for Inc, 'D' for Dec, 'S' for Set.
+                cmdList[topPtr, 1] = 'I';
                 // The step and its companion value are stored as chars, one value per column, for
                 // later playback.
                 cmdList[topPtr, 2] = (char)numInc8.Value;
@@ -41,7 +41,7 @@ namespace WS10MS03A
             if (memMode && topPtr < 256)
             {
                 cmdList[topPtr, 0] = '8';
-                cmdList[topPtr, 1] = (char)68;
+                cmdList[topPtr, 1] = 'D';
                 cmdList[topPtr, 2] = (char)numDec8.Value;
                 cmdList[topPtr, 3] = (char)numDat8.Value;
                 topPtr++;
@@ -212,7 +212,7 @@ namespace WS10MS03A
             if (memMode && topPtr < 256)
             {
                 cmdList[topPtr, 0] = '9';
-                cmdList[topPtr, 1] = (char)83;
+                cmdList[topPtr, 1] = 'S';
                 // Reverse is coded by adding 128 to the duty value, so for example 40% reverse is
                 // sent as 168.
                 if (devRev9.Checked)
@@ -246,7 +246,7 @@ namespace WS10MS03A
             if (memMode && topPtr < 256)
             {
                 cmdList[topPtr, 0] = '9';
-                cmdList[topPtr, 1] = (char)73;
+                cmdList[topPtr, 1] = 'I';
                 cmdList[topPtr, 2] = (char)numInc9.Value;
                 cmdList[topPtr, 3] = (char)numIat9.Value;
                 topPtr++;
@@ -267,7 +267,7 @@ namespace WS10MS03A
             if (memMode && topPtr < 256)
             {
                 cmdList[topPtr, 0] = '9';
-                cmdList[topPtr, 1] = (char)68;
+                cmdList[topPtr, 1] = 'D';
                 cmdList[topPtr, 2] = (char)numDec9.Value;
                 cmdList[topPtr, 3] = (char)numDat9.Value;
                 topPtr++;
