@@ -321,9 +321,9 @@ namespace WS10MS03A
             // Type 2 replies carry one byte per colour channel in bytes 0 to 2.
             if (Type[0] == 2)       // CD3
             {
-                devPwm0.Text = string.Format("R {0}", Convert.ToString(Buffer[0]) + "%");
-                devRpm0.Text = string.Format("G {0}", Convert.ToString(Buffer[1]) + "%");
-                devPam0.Text = string.Format("B {0}", Convert.ToString(Buffer[2]) + "%");
+                devPwm0.Text = string.Format("R {0}%", Buffer[0]);
+                devRpm0.Text = string.Format("G {0}%", Buffer[1]);
+                devPam0.Text = string.Format("B {0}%", Buffer[2]);
                 devPwmi[0] = Buffer[0];     // R
                 devRpmi[0] = Buffer[1];     // G
                 devPami[0] = Buffer[2];     // B
@@ -335,9 +335,9 @@ namespace WS10MS03A
                 // Byte 0 holds direction in its top bit: below 128 is forward, so 30 shows "F 30%"
                 // and 158 shows "R 30%".
                 if (devPwmi[0] < 128)
-                    devPwm0.Text = string.Format("F {0}", Convert.ToString(devPwmi[0]) + "%");
+                    devPwm0.Text = string.Format("F {0}%", devPwmi[0]);
                 else
-                    devPwm0.Text = string.Format("R {0}", Convert.ToString(devPwmi[0] - 128) + "%");
+                    devPwm0.Text = string.Format("R {0}%", devPwmi[0] - 128);
 
                 // RPM
                 if (Type[0] == 1 || Type[0] == 4)
@@ -345,12 +345,12 @@ namespace WS10MS03A
                     // Speed is a big-endian 16-bit value in bytes 1 and 2, for example 0x04 and
                     // 0xB0 give 1200 RPM; only types 1 and 4 report it.
                     devRpmi[0] = (Buffer[1] << 8) + Buffer[2];
-                    devRpm0.Text = string.Format("{0}", Convert.ToString(devRpmi[0]) + " RPM");
+                    devRpm0.Text = string.Format("{0} RPM", devRpmi[0]);
                 }
 
                 // PAM
                 devPami[0] = (Buffer[3] << 8) + Buffer[4];
-                devPam0.Text = string.Format("{0}", Convert.ToString(devPami[0]) + " mA");
+                devPam0.Text = string.Format("{0} mA", devPami[0]);
             }
             // Clearing devBusy lets timer1_Tick poll this device again.
             devBusy[0] = false;
@@ -377,9 +377,9 @@ namespace WS10MS03A
         {
             if (Type[1] == 2)       // CD3
             {
-                devPwm1.Text = string.Format("R {0}", Convert.ToString(Buffer[0]) + "%");
-                devRpm1.Text = string.Format("G {0}", Convert.ToString(Buffer[1]) + "%");
-                devPam1.Text = string.Format("B {0}", Convert.ToString(Buffer[2]) + "%");
+                devPwm1.Text = string.Format("R {0}%", Buffer[0]);
+                devRpm1.Text = string.Format("G {0}%", Buffer[1]);
+                devPam1.Text = string.Format("B {0}%", Buffer[2]);
                 devPwmi[1] = Buffer[0];     // R
                 devRpmi[1] = Buffer[1];     // G
                 devPami[1] = Buffer[2];     // B
@@ -389,20 +389,20 @@ namespace WS10MS03A
                 // PWM
                 devPwmi[1] = Buffer[0];
                 if (devPwmi[1] < 128)
-                    devPwm1.Text = string.Format("F {0}", Convert.ToString(devPwmi[1]) + "%");
+                    devPwm1.Text = string.Format("F {0}%", devPwmi[1]);
                 else
-                    devPwm1.Text = string.Format("R {0}", Convert.ToString(devPwmi[1] - 128) + "%");
+                    devPwm1.Text = string.Format("R {0}%", devPwmi[1] - 128);
 
                 // RPM
                 if (Type[1] == 1 || Type[1] == 4)
                 {
                     devRpmi[1] = (Buffer[1] << 8) + Buffer[2];
-                    devRpm1.Text = string.Format("{0}", Convert.ToString(devRpmi[1]) + " RPM");
+                    devRpm1.Text = string.Format("{0} RPM", devRpmi[1]);
                 }
 
                 // PAM
                 devPami[1] = (Buffer[3] << 8) + Buffer[4];
-                devPam1.Text = string.Format("{0}", Convert.ToString(devPami[1]) + " mA");
+                devPam1.Text = string.Format("{0} mA", devPami[1]);
             }
             devBusy[1] = false;
         }
@@ -428,9 +428,9 @@ namespace WS10MS03A
         {
             if (Type[2] == 2)       // CD3
             {
-                devPwm2.Text = string.Format("R {0}", Convert.ToString(Buffer[0]) + "%");
-                devRpm2.Text = string.Format("G {0}", Convert.ToString(Buffer[1]) + "%");
-                devPam2.Text = string.Format("B {0}", Convert.ToString(Buffer[2]) + "%");
+                devPwm2.Text = string.Format("R {0}%", Buffer[0]);
+                devRpm2.Text = string.Format("G {0}%", Buffer[1]);
+                devPam2.Text = string.Format("B {0}%", Buffer[2]);
                 devPwmi[2] = Buffer[0];     // R
                 devRpmi[2] = Buffer[1];     // G
                 devPami[2] = Buffer[2];     // B
@@ -440,20 +440,20 @@ namespace WS10MS03A
                 // PWM
                 devPwmi[2] = Buffer[0];
                 if (devPwmi[2] < 128)
-                    devPwm2.Text = string.Format("F {0}", Convert.ToString(devPwmi[2]) + "%");
+                    devPwm2.Text = string.Format("F {0}%", devPwmi[2]);
                 else
-                    devPwm2.Text = string.Format("R {0}", Convert.ToString(devPwmi[2] - 128) + "%");
+                    devPwm2.Text = string.Format("R {0}%", devPwmi[2] - 128);
 
                 // RPM
                 if (Type[2] == 1 || Type[2] == 4)
                 {
                     devRpmi[2] = (Buffer[1] << 8) + Buffer[2];
-                    devRpm2.Text = string.Format("{0}", Convert.ToString(devRpmi[2]) + " RPM");
+                    devRpm2.Text = string.Format("{0} RPM", devRpmi[2]);
                 }
 
                 // PAM
                 devPami[2] = (Buffer[3] << 8) + Buffer[4];
-                devPam2.Text = string.Format("{0}", Convert.ToString(devPami[2]) + " mA");
+                devPam2.Text = string.Format("{0} mA", devPami[2]);
             }
             devBusy[2] = false;
         }
@@ -479,9 +479,9 @@ namespace WS10MS03A
         {
             if (Type[3] == 2)       // CD3
             {
-                devPwm3.Text = string.Format("R {0}", Convert.ToString(Buffer[0]) + "%");
-                devRpm3.Text = string.Format("G {0}", Convert.ToString(Buffer[1]) + "%");
-                devPam3.Text = string.Format("B {0}", Convert.ToString(Buffer[2]) + "%");
+                devPwm3.Text = string.Format("R {0}%", Buffer[0]);
+                devRpm3.Text = string.Format("G {0}%", Buffer[1]);
+                devPam3.Text = string.Format("B {0}%", Buffer[2]);
                 devPwmi[3] = Buffer[0];     // R
                 devRpmi[3] = Buffer[1];     // G
                 devPami[3] = Buffer[2];     // B
@@ -491,20 +491,20 @@ namespace WS10MS03A
                 // PWM
                 devPwmi[3] = Buffer[0];
                 if (devPwmi[3] < 128)
-                    devPwm3.Text = string.Format("F {0}", Convert.ToString(devPwmi[3]) + "%");
+                    devPwm3.Text = string.Format("F {0}%", devPwmi[3]);
                 else
-                    devPwm3.Text = string.Format("R {0}", Convert.ToString(devPwmi[3] - 128) + "%");
+                    devPwm3.Text = string.Format("R {0}%", devPwmi[3] - 128);
 
                 // RPM
                 if (Type[3] == 1 || Type[3] == 4)
                 {
                     devRpmi[3] = (Buffer[1] << 8) + Buffer[2];
-                    devRpm3.Text = string.Format("{0}", Convert.ToString(devRpmi[3]) + " RPM");
+                    devRpm3.Text = string.Format("{0} RPM", devRpmi[3]);
                 }
 
                 // PAM
                 devPami[3] = (Buffer[3] << 8) + Buffer[4];
-                devPam3.Text = string.Format("{0}", Convert.ToString(devPami[3]) + " mA");
+                devPam3.Text = string.Format("{0} mA", devPami[3]);
             }
             devBusy[3] = false;
         }
@@ -530,9 +530,9 @@ namespace WS10MS03A
         {
             if (Type[4] == 2)       // CD3
             {
-                devPwm4.Text = string.Format("R {0}", Convert.ToString(Buffer[0]) + "%");
-                devRpm4.Text = string.Format("G {0}", Convert.ToString(Buffer[1]) + "%");
-                devPam4.Text = string.Format("B {0}", Convert.ToString(Buffer[2]) + "%");
+                devPwm4.Text = string.Format("R {0}%", Buffer[0]);
+                devRpm4.Text = string.Format("G {0}%", Buffer[1]);
+                devPam4.Text = string.Format("B {0}%", Buffer[2]);
                 devPwmi[4] = Buffer[0];     // R
                 devRpmi[4] = Buffer[1];     // G
                 devPami[4] = Buffer[2];     // B
@@ -542,20 +542,20 @@ namespace WS10MS03A
                 // PWM
                 devPwmi[4] = Buffer[0];
                 if (devPwmi[4] < 128)
-                    devPwm4.Text = string.Format("F {0}", Convert.ToString(devPwmi[4]) + "%");
+                    devPwm4.Text = string.Format("F {0}%", devPwmi[4]);
                 else
-                    devPwm4.Text = string.Format("R {0}", Convert.ToString(devPwmi[4] - 128) + "%");
+                    devPwm4.Text = string.Format("R {0}%", devPwmi[4] - 128);
 
                 // RPM
                 if (Type[4] == 1 || Type[4] == 4)
                 {
                     devRpmi[4] = (Buffer[1] << 8) + Buffer[2];
-                    devRpm4.Text = string.Format("{0}", Convert.ToString(devRpmi[4]) + " RPM");
+                    devRpm4.Text = string.Format("{0} RPM", devRpmi[4]);
                 }
 
                 // PAM
                 devPami[4] = (Buffer[3] << 8) + Buffer[4];
-                devPam4.Text = string.Format("{0}", Convert.ToString(devPami[4]) + " mA");
+                devPam4.Text = string.Format("{0} mA", devPami[4]);
             }
             devBusy[4] = false;
         }
@@ -581,9 +581,9 @@ namespace WS10MS03A
         {
             if (Type[5] == 2)       // CD3
             {
-                devPwm5.Text = string.Format("R {0}", Convert.ToString(Buffer[0]) + "%");
-                devRpm5.Text = string.Format("G {0}", Convert.ToString(Buffer[1]) + "%");
-                devPam5.Text = string.Format("B {0}", Convert.ToString(Buffer[2]) + "%");
+                devPwm5.Text = string.Format("R {0}%", Buffer[0]);
+                devRpm5.Text = string.Format("G {0}%", Buffer[1]);
+                devPam5.Text = string.Format("B {0}%", Buffer[2]);
                 devPwmi[5] = Buffer[0];     // R
                 devRpmi[5] = Buffer[1];     // G
                 devPami[5] = Buffer[2];     // B
@@ -593,20 +593,20 @@ namespace WS10MS03A
                 // PWM
                 devPwmi[5] = Buffer[0];
                 if (devPwmi[5] < 128)
-                    devPwm5.Text = string.Format("F {0}", Convert.ToString(devPwmi[5]) + "%");
+                    devPwm5.Text = string.Format("F {0}%", devPwmi[5]);
                 else
-                    devPwm5.Text = string.Format("R {0}", Convert.ToString(devPwmi[5] - 128) + "%");
+                    devPwm5.Text = string.Format("R {0}%", devPwmi[5] - 128);
 
                 // RPM
                 if (Type[5] == 1 || Type[5] == 4)
                 {
                     devRpmi[5] = (Buffer[1] << 8) + Buffer[2];
-                    devRpm5.Text = string.Format("{0}", Convert.ToString(devRpmi[5]) + " RPM");
+                    devRpm5.Text = string.Format("{0} RPM", devRpmi[5]);
                 }
 
                 // PAM
                 devPami[5] = (Buffer[3] << 8) + Buffer[4];
-                devPam5.Text = string.Format("{0}", Convert.ToString(devPami[5]) + " mA");
+                devPam5.Text = string.Format("{0} mA", devPami[5]);
             }
             devBusy[5] = false;
         }
@@ -632,9 +632,9 @@ namespace WS10MS03A
         {
             if (Type[6] == 2)       // CD3
             {
-                devPwm6.Text = string.Format("R {0}", Convert.ToString(Buffer[0]) + "%");
-                devRpm6.Text = string.Format("G {0}", Convert.ToString(Buffer[1]) + "%");
-                devPam6.Text = string.Format("B {0}", Convert.ToString(Buffer[2]) + "%");
+                devPwm6.Text = string.Format("R {0}%", Buffer[0]);
+                devRpm6.Text = string.Format("G {0}%", Buffer[1]);
+                devPam6.Text = string.Format("B {0}%", Buffer[2]);
                 devPwmi[6] = Buffer[0];     // R
                 devRpmi[6] = Buffer[1];     // G
                 devPami[6] = Buffer[2];     // B
@@ -644,20 +644,20 @@ namespace WS10MS03A
                 // PWM
                 devPwmi[6] = Buffer[0];
                 if (devPwmi[6] < 128)
-                    devPwm6.Text = string.Format("F {0}", Convert.ToString(devPwmi[6]) + "%");
+                    devPwm6.Text = string.Format("F {0}%", devPwmi[6]);
                 else
-                    devPwm6.Text = string.Format("R {0}", Convert.ToString(devPwmi[6] - 128) + "%");
+                    devPwm6.Text = string.Format("R {0}%", devPwmi[6] - 128);
 
                 // RPM
                 if (Type[6] == 1 || Type[6] == 4)
                 {
                     devRpmi[6] = (Buffer[1] << 8) + Buffer[2];
-                    devRpm6.Text = string.Format("{0}", Convert.ToString(devRpmi[6]) + " RPM");
+                    devRpm6.Text = string.Format("{0} RPM", devRpmi[6]);
                 }
 
                 // PAM
                 devPami[6] = (Buffer[3] << 8) + Buffer[4];
-                devPam6.Text = string.Format("{0}", Convert.ToString(devPami[6]) + " mA");
+                devPam6.Text = string.Format("{0} mA", devPami[6]);
             }
             devBusy[6] = false;
         }
@@ -683,9 +683,9 @@ namespace WS10MS03A
         {
             if (Type[7] == 2)       // CD3
             {
-                devPwm7.Text = string.Format("R {0}", Convert.ToString(Buffer[0]) + "%");
-                devRpm7.Text = string.Format("G {0}", Convert.ToString(Buffer[1]) + "%");
-                devPam7.Text = string.Format("B {0}", Convert.ToString(Buffer[2]) + "%");
+                devPwm7.Text = string.Format("R {0}%", Buffer[0]);
+                devRpm7.Text = string.Format("G {0}%", Buffer[1]);
+                devPam7.Text = string.Format("B {0}%", Buffer[2]);
                 devPwmi[7] = Buffer[0];     // R
                 devRpmi[7] = Buffer[1];     // G
                 devPami[7] = Buffer[2];     // B
@@ -695,20 +695,20 @@ namespace WS10MS03A
                 // PWM
                 devPwmi[7] = Buffer[0];
                 if (devPwmi[7] < 128)
-                    devPwm7.Text = string.Format("F {0}", Convert.ToString(devPwmi[7]) + "%");
+                    devPwm7.Text = string.Format("F {0}%", devPwmi[7]);
                 else
-                    devPwm7.Text = string.Format("R {0}", Convert.ToString(devPwmi[7] - 128) + "%");
+                    devPwm7.Text = string.Format("R {0}%", devPwmi[7] - 128);
 
                 // RPM
                 if (Type[7] == 1 || Type[7] == 4)
                 {
                     devRpmi[7] = (Buffer[1] << 8) + Buffer[2];
-                    devRpm7.Text = string.Format("{0}", Convert.ToString(devRpmi[7]) + " RPM");
+                    devRpm7.Text = string.Format("{0} RPM", devRpmi[7]);
                 }
 
                 // PAM
                 devPami[7] = (Buffer[3] << 8) + Buffer[4];
-                devPam7.Text = string.Format("{0}", Convert.ToString(devPami[7]) + " mA");
+                devPam7.Text = string.Format("{0} mA", devPami[7]);
             }
             devBusy[7] = false;
         }
@@ -734,9 +734,9 @@ namespace WS10MS03A
         {
             if (Type[8] == 2)       // CD3
             {
-                devPwm8.Text = string.Format("R {0}", Convert.ToString(Buffer[0]) + "%");
-                devRpm8.Text = string.Format("G {0}", Convert.ToString(Buffer[1]) + "%");
-                devPam8.Text = string.Format("B {0}", Convert.ToString(Buffer[2]) + "%");
+                devPwm8.Text = string.Format("R {0}%", Buffer[0]);
+                devRpm8.Text = string.Format("G {0}%", Buffer[1]);
+                devPam8.Text = string.Format("B {0}%", Buffer[2]);
                 devPwmi[8] = Buffer[0];     // R
                 devRpmi[8] = Buffer[1];     // G
                 devPami[8] = Buffer[2];     // B
@@ -746,20 +746,20 @@ namespace WS10MS03A
                 // PWM
                 devPwmi[8] = Buffer[0];
                 if (devPwmi[8] < 128)
-                    devPwm8.Text = string.Format("F {0}", Convert.ToString(devPwmi[8]) + "%");
+                    devPwm8.Text = string.Format("F {0}%", devPwmi[8]);
                 else
-                    devPwm8.Text = string.Format("R {0}", Convert.ToString(devPwmi[8] - 128) + "%");
+                    devPwm8.Text = string.Format("R {0}%", devPwmi[8] - 128);
 
                 // RPM
                 if (Type[8] == 1 || Type[8] == 4)
                 {
                     devRpmi[8] = (Buffer[1] << 8) + Buffer[2];
-                    devRpm8.Text = string.Format("{0}", Convert.ToString(devRpmi[8]) + " RPM");
+                    devRpm8.Text = string.Format("{0} RPM", devRpmi[8]);
                 }
 
                 // PAM
                 devPami[8] = (Buffer[3] << 8) + Buffer[4];
-                devPam8.Text = string.Format("{0}", Convert.ToString(devPami[8]) + " mA");
+                devPam8.Text = string.Format("{0} mA", devPami[8]);
             }
             devBusy[8] = false;
         }
@@ -785,9 +785,9 @@ namespace WS10MS03A
         {
             if (Type[9] == 2)       // CD3
             {
-                devPwm9.Text = string.Format("R {0}", Convert.ToString(Buffer[0]) + "%");
-                devRpm9.Text = string.Format("G {0}", Convert.ToString(Buffer[1]) + "%");
-                devPam9.Text = string.Format("B {0}", Convert.ToString(Buffer[2]) + "%");
+                devPwm9.Text = string.Format("R {0}%", Buffer[0]);
+                devRpm9.Text = string.Format("G {0}%", Buffer[1]);
+                devPam9.Text = string.Format("B {0}%", Buffer[2]);
                 devPwmi[9] = Buffer[0];     // R
                 devRpmi[9] = Buffer[1];     // G
                 devPami[9] = Buffer[2];     // B
@@ -797,20 +797,20 @@ namespace WS10MS03A
                 // PWM
                 devPwmi[9] = Buffer[0];
                 if (devPwmi[9] < 128)
-                    devPwm9.Text = string.Format("F {0}", Convert.ToString(devPwmi[9]) + "%");
+                    devPwm9.Text = string.Format("F {0}%", devPwmi[9]);
                 else
-                    devPwm9.Text = string.Format("R {0}", Convert.ToString(devPwmi[9] - 128) + "%");
+                    devPwm9.Text = string.Format("R {0}%", devPwmi[9] - 128);
 
                 // RPM
                 if (Type[9] == 1 || Type[9] == 4)
                 {
                     devRpmi[9] = (Buffer[1] << 8) + Buffer[2];
-                    devRpm9.Text = string.Format("{0}", Convert.ToString(devRpmi[9]) + " RPM");
+                    devRpm9.Text = string.Format("{0} RPM", devRpmi[9]);
                 }
 
                 // PAM
                 devPami[9] = (Buffer[3] << 8) + Buffer[4];
-                devPam9.Text = string.Format("{0}", Convert.ToString(devPami[9]) + " mA");
+                devPam9.Text = string.Format("{0} mA", devPami[9]);
             }
             devBusy[9] = false;
         }
