@@ -1,6 +1,7 @@
 namespace WS10MS03A {
  using System;
  using System.Drawing;
+ using System.Net.Sockets;
  using System.Windows.Forms;
 
  public partial class Form1 : Form {
@@ -17,7 +18,7 @@ namespace WS10MS03A {
   private bool[] devLink, devList, devBusy, cmdIssu;
   private int[] devPwmi, devRpmi, devPami;           // last readings
   private int[] devDuty1, devDuty2, devDuty3, minDuty;  // commanded duty (R, G, B on type 2)
-  private System.Net.Sockets.Socket[] Server;
+  private Socket[] Server;
   private byte[,] Command;             // [slot, code / value / seconds / 0] sent by send_Command
   private const int Port = 10001;
   public delegate void Display(byte[] Buffer);
@@ -35,21 +36,20 @@ namespace WS10MS03A {
         devDuty2 = new int[10];
         devDuty3 = new int[10];
         minDuty = new int[10];
-        Server = new System.Net.Sockets.Socket[10];
+        Server = new Socket[10];
         Command = new byte[10, 4];
         cmdList = new char[256, 4];
   }
   private int device_Link(int dev, string adr) {  // returns the device type, 0 when it cannot link
         byte[] outBuf = { 8 /* identify */, 0, 0, 0 };
         byte[] inBuf = new byte[6];
-        Server[dev] = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork,
-                          System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
+        Server[dev] = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
         try {
             Server[dev].Connect(adr, Port);
             Server[dev].Send(outBuf, 4, 0);
             Server[dev].Receive(inBuf, 6, 0);
-            if (inBuf[0] == 0) throw new System.Net.Sockets.SocketException();  // no type: no device
-        } catch (System.Net.Sockets.SocketException) {
+            if (inBuf[0] == 0) throw new SocketException();  // no type: no device
+        } catch (SocketException) {
             Server[dev].Close();
             return 0;
         }
