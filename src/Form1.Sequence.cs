@@ -14,7 +14,7 @@ namespace WS10MS03A
             // カウンターのクリア
             topPtr = 0;
             cmdMem.Text = Convert.ToString(topPtr);
-            cmdRead.Text = Convert.ToString(0);
+            cmdRead.Text = "0";
 
             // Every device is disabled here, linked or not.
             for (int DevNo = 0; DevNo < 10; DevNo++)
@@ -495,7 +495,7 @@ namespace WS10MS03A
             file2.Close();
             // After loading, the recorded counter shows 0 and the read counter shows how many rows
             // were loaded.
-            cmdMem.Text = Convert.ToString(0);
+            cmdMem.Text = "0";
             cmdRead.Text = Convert.ToString(topPtr);
             button6.Enabled = true;
             button11.Enabled = true;
