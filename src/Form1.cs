@@ -178,9 +178,9 @@ namespace WS10MS03A {
             cmdList[topPtr,  0] = '0';
             cmdList[topPtr,  1] = 'S';
             // 128 added to the stored output marks reverse.
-            if (devRev0.Checked==true) cmdList[topPtr,  2] = (char)((int)numPwm0.Value+128);
-            else cmdList[topPtr,  2] = (char)((int)numPwm0.Value);
-            cmdList[topPtr,  3] = (char)((int)numSat0.Value);
+            if (devRev0.Checked==true) cmdList[topPtr,  2] = (char)(numPwm0.Value+128);
+            else cmdList[topPtr,  2] = (char)numPwm0.Value;
+            cmdList[topPtr,  3] = (char)numSat0.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             // The output plus 128 must not exceed 255, or Convert.ToByte throws.
@@ -193,8 +193,8 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '0';
             cmdList[topPtr,  1] = 'I';
-            cmdList[topPtr,  2] = (char)((int)numInc0.Value);
-            cmdList[topPtr,  3] = (char)((int)numIat0.Value);
+            cmdList[topPtr,  2] = (char)numInc0.Value;
+            cmdList[topPtr,  3] = (char)numIat0.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             device_Inc(0,Convert.ToByte(numInc0.Value),Convert.ToByte(numIat0.Value));
@@ -204,8 +204,8 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '0';
             cmdList[topPtr,  1] = 'D';
-            cmdList[topPtr,  2] = (char)((int)numDec0.Value);
-            cmdList[topPtr,  3] = (char)((int)numDat0.Value);
+            cmdList[topPtr,  2] = (char)numDec0.Value;
+            cmdList[topPtr,  3] = (char)numDat0.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             device_Dec(0,Convert.ToByte(numDec0.Value),Convert.ToByte(numDat0.Value));
@@ -299,9 +299,9 @@ namespace WS10MS03A {
             cmdList[topPtr,  0] = '1';
             cmdList[topPtr,  1] = 'S';
             // 128 added to the stored output marks reverse.
-            if (devRev1.Checked==true) cmdList[topPtr,  2] = (char)((int)numPwm1.Value+128);
-            else cmdList[topPtr,  2] = (char)((int)numPwm1.Value);
-            cmdList[topPtr,  3] = (char)((int)numSat1.Value);
+            if (devRev1.Checked==true) cmdList[topPtr,  2] = (char)(numPwm1.Value+128);
+            else cmdList[topPtr,  2] = (char)numPwm1.Value;
+            cmdList[topPtr,  3] = (char)numSat1.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             // The output plus 128 must not exceed 255, or Convert.ToByte throws.
@@ -314,8 +314,8 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '1';
             cmdList[topPtr,  1] = 'I';
-            cmdList[topPtr,  2] = (char)((int)numInc1.Value);
-            cmdList[topPtr,  3] = (char)((int)numIat1.Value);
+            cmdList[topPtr,  2] = (char)numInc1.Value;
+            cmdList[topPtr,  3] = (char)numIat1.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             device_Inc(1,Convert.ToByte(numInc1.Value),Convert.ToByte(numIat1.Value));
@@ -325,8 +325,8 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '1';
             cmdList[topPtr,  1] = 'D';
-            cmdList[topPtr,  2] = (char)((int)numDec1.Value);
-            cmdList[topPtr,  3] = (char)((int)numDat1.Value);
+            cmdList[topPtr,  2] = (char)numDec1.Value;
+            cmdList[topPtr,  3] = (char)numDat1.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             device_Dec(1,Convert.ToByte(numDec1.Value),Convert.ToByte(numDat1.Value));
@@ -441,11 +441,11 @@ namespace WS10MS03A {
             // Reverse is carried in the same character as the output by adding 128. For example,
             // 40 reversed is stored as 168 and 40 forward as 40. A reader of cmdList must treat
             // values of 128 and up as reverse.
-            if (devRev2.Checked==true) cmdList[topPtr,  2] = (char)((int)numPwm2.Value+128);
-            else cmdList[topPtr,  2] = (char)((int)numPwm2.Value);
+            if (devRev2.Checked==true) cmdList[topPtr,  2] = (char)(numPwm2.Value+128);
+            else cmdList[topPtr,  2] = (char)numPwm2.Value;
             // The cast to int drops any fraction of the NumericUpDown value before it is stored as
             // a char.
-            cmdList[topPtr,  3] = (char)((int)numSat2.Value);
+            cmdList[topPtr,  3] = (char)numSat2.Value;
             // topPtr counts stored rows and is shown in cmdMem, so the label always shows the next
             // free row.
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
@@ -465,8 +465,8 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '2';
             cmdList[topPtr,  1] = 'I';
-            cmdList[topPtr,  2] = (char)((int)numInc2.Value);
-            cmdList[topPtr,  3] = (char)((int)numIat2.Value);
+            cmdList[topPtr,  2] = (char)numInc2.Value;
+            cmdList[topPtr,  3] = (char)numIat2.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             // Both values go through Convert.ToByte, so each must lie within 0 to 255.
@@ -478,8 +478,8 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '2';
             cmdList[topPtr,  1] = 'D';
-            cmdList[topPtr,  2] = (char)((int)numDec2.Value);
-            cmdList[topPtr,  3] = (char)((int)numDat2.Value);
+            cmdList[topPtr,  2] = (char)numDec2.Value;
+            cmdList[topPtr,  3] = (char)numDat2.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             // Both values go through Convert.ToByte, so each must lie within 0 to 255.
@@ -580,9 +580,9 @@ namespace WS10MS03A {
             cmdList[topPtr,  1] = 'S';
             // Reverse is added as 128 to the stored output. For example, 40 reversed is stored as
             // 168.
-            if (devRev3.Checked==true) cmdList[topPtr,  2] = (char)((int)numPwm3.Value+128);
-            else cmdList[topPtr,  2] = (char)((int)numPwm3.Value);
-            cmdList[topPtr,  3] = (char)((int)numSat3.Value);
+            if (devRev3.Checked==true) cmdList[topPtr,  2] = (char)(numPwm3.Value+128);
+            else cmdList[topPtr,  2] = (char)numPwm3.Value;
+            cmdList[topPtr,  3] = (char)numSat3.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             // The output plus 128 must not exceed 255, or Convert.ToByte throws.
@@ -595,8 +595,8 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '3';
             cmdList[topPtr,  1] = 'I';
-            cmdList[topPtr,  2] = (char)((int)numInc3.Value);
-            cmdList[topPtr,  3] = (char)((int)numIat3.Value);
+            cmdList[topPtr,  2] = (char)numInc3.Value;
+            cmdList[topPtr,  3] = (char)numIat3.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             device_Inc(3,Convert.ToByte(numInc3.Value),Convert.ToByte(numIat3.Value));
@@ -606,8 +606,8 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '3';
             cmdList[topPtr,  1] = 'D';
-            cmdList[topPtr,  2] = (char)((int)numDec3.Value);
-            cmdList[topPtr,  3] = (char)((int)numDat3.Value);
+            cmdList[topPtr,  2] = (char)numDec3.Value;
+            cmdList[topPtr,  3] = (char)numDat3.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             device_Dec(3,Convert.ToByte(numDec3.Value),Convert.ToByte(numDat3.Value));
@@ -701,9 +701,9 @@ namespace WS10MS03A {
             cmdList[topPtr,  0] = '4';
             cmdList[topPtr,  1] = 'S';
             // 128 added to the stored output marks reverse.
-            if (devRev4.Checked==true) cmdList[topPtr,  2] = (char)((int)numPwm4.Value+128);
-            else cmdList[topPtr,  2] = (char)((int)numPwm4.Value);
-            cmdList[topPtr,  3] = (char)((int)numSat4.Value);
+            if (devRev4.Checked==true) cmdList[topPtr,  2] = (char)(numPwm4.Value+128);
+            else cmdList[topPtr,  2] = (char)numPwm4.Value;
+            cmdList[topPtr,  3] = (char)numSat4.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             // The output plus 128 must not exceed 255, or Convert.ToByte throws.
@@ -716,8 +716,8 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '4';
             cmdList[topPtr,  1] = 'I';
-            cmdList[topPtr,  2] = (char)((int)numInc4.Value);
-            cmdList[topPtr,  3] = (char)((int)numIat4.Value);
+            cmdList[topPtr,  2] = (char)numInc4.Value;
+            cmdList[topPtr,  3] = (char)numIat4.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             device_Inc(4,Convert.ToByte(numInc4.Value),Convert.ToByte(numIat4.Value));
@@ -727,8 +727,8 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '4';
             cmdList[topPtr,  1] = 'D';
-            cmdList[topPtr,  2] = (char)((int)numDec4.Value);
-            cmdList[topPtr,  3] = (char)((int)numDat4.Value);
+            cmdList[topPtr,  2] = (char)numDec4.Value;
+            cmdList[topPtr,  3] = (char)numDat4.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             device_Dec(4,Convert.ToByte(numDec4.Value),Convert.ToByte(numDat4.Value));
@@ -820,9 +820,9 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '5';
             cmdList[topPtr,  1] = 'S';
-            if (devRev5.Checked==true) cmdList[topPtr,  2] = (char)((int)numPwm5.Value+128);
-            else cmdList[topPtr,  2] = (char)((int)numPwm5.Value);
-            cmdList[topPtr,  3] = (char)((int)numSat5.Value);
+            if (devRev5.Checked==true) cmdList[topPtr,  2] = (char)(numPwm5.Value+128);
+            else cmdList[topPtr,  2] = (char)numPwm5.Value;
+            cmdList[topPtr,  3] = (char)numSat5.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             // The output plus 128 must not exceed 255, or Convert.ToByte throws.
@@ -835,8 +835,8 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '5';
             cmdList[topPtr,  1] = 'I';
-            cmdList[topPtr,  2] = (char)((int)numInc5.Value);
-            cmdList[topPtr,  3] = (char)((int)numIat5.Value);
+            cmdList[topPtr,  2] = (char)numInc5.Value;
+            cmdList[topPtr,  3] = (char)numIat5.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             device_Inc(5,Convert.ToByte(numInc5.Value),Convert.ToByte(numIat5.Value));
@@ -846,8 +846,8 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '5';
             cmdList[topPtr,  1] = 'D';
-            cmdList[topPtr,  2] = (char)((int)numDec5.Value);
-            cmdList[topPtr,  3] = (char)((int)numDat5.Value);
+            cmdList[topPtr,  2] = (char)numDec5.Value;
+            cmdList[topPtr,  3] = (char)numDat5.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             device_Dec(5,Convert.ToByte(numDec5.Value),Convert.ToByte(numDat5.Value));
@@ -939,9 +939,9 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '6';
             cmdList[topPtr,  1] = 'S';
-            if (devRev6.Checked==true) cmdList[topPtr,  2] = (char)((int)numPwm6.Value+128);
-            else cmdList[topPtr,  2] = (char)((int)numPwm6.Value);
-            cmdList[topPtr,  3] = (char)((int)numSat6.Value);
+            if (devRev6.Checked==true) cmdList[topPtr,  2] = (char)(numPwm6.Value+128);
+            else cmdList[topPtr,  2] = (char)numPwm6.Value;
+            cmdList[topPtr,  3] = (char)numSat6.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             // The output plus 128 must not exceed 255, or Convert.ToByte throws.
@@ -954,8 +954,8 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '6';
             cmdList[topPtr,  1] = 'I';
-            cmdList[topPtr,  2] = (char)((int)numInc6.Value);
-            cmdList[topPtr,  3] = (char)((int)numIat6.Value);
+            cmdList[topPtr,  2] = (char)numInc6.Value;
+            cmdList[topPtr,  3] = (char)numIat6.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             device_Inc(6,Convert.ToByte(numInc6.Value),Convert.ToByte(numIat6.Value));
@@ -965,8 +965,8 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '6';
             cmdList[topPtr,  1] = 'D';
-            cmdList[topPtr,  2] = (char)((int)numDec6.Value);
-            cmdList[topPtr,  3] = (char)((int)numDat6.Value);
+            cmdList[topPtr,  2] = (char)numDec6.Value;
+            cmdList[topPtr,  3] = (char)numDat6.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             device_Dec(6,Convert.ToByte(numDec6.Value),Convert.ToByte(numDat6.Value));
@@ -1058,9 +1058,9 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '7';
             cmdList[topPtr,  1] = 'S';
-            if (devRev7.Checked==true) cmdList[topPtr,  2] = (char)((int)numPwm7.Value+128);
-            else cmdList[topPtr,  2] = (char)((int)numPwm7.Value);
-            cmdList[topPtr,  3] = (char)((int)numSat7.Value);
+            if (devRev7.Checked==true) cmdList[topPtr,  2] = (char)(numPwm7.Value+128);
+            else cmdList[topPtr,  2] = (char)numPwm7.Value;
+            cmdList[topPtr,  3] = (char)numSat7.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             // The output plus 128 must not exceed 255, or Convert.ToByte throws.
@@ -1073,8 +1073,8 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '7';
             cmdList[topPtr,  1] = 'I';
-            cmdList[topPtr,  2] = (char)((int)numInc7.Value);
-            cmdList[topPtr,  3] = (char)((int)numIat7.Value);
+            cmdList[topPtr,  2] = (char)numInc7.Value;
+            cmdList[topPtr,  3] = (char)numIat7.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             device_Inc(7,Convert.ToByte(numInc7.Value),Convert.ToByte(numIat7.Value));
@@ -1084,8 +1084,8 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '7';
             cmdList[topPtr,  1] = 'D';
-            cmdList[topPtr,  2] = (char)((int)numDec7.Value);
-            cmdList[topPtr,  3] = (char)((int)numDat7.Value);
+            cmdList[topPtr,  2] = (char)numDec7.Value;
+            cmdList[topPtr,  3] = (char)numDat7.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             device_Dec(7,Convert.ToByte(numDec7.Value),Convert.ToByte(numDat7.Value));
@@ -1180,9 +1180,9 @@ namespace WS10MS03A {
         if (memMode==true && topPtr<256) {
             cmdList[topPtr,  0] = '8';
             cmdList[topPtr,  1] = 'S';
-            if (devRev8.Checked==true) cmdList[topPtr,  2] = (char)((int)numPwm8.Value+128);
-            else cmdList[topPtr,  2] = (char)((int)numPwm8.Value);
-            cmdList[topPtr,  3] = (char)((int)numSat8.Value);
+            if (devRev8.Checked==true) cmdList[topPtr,  2] = (char)(numPwm8.Value+128);
+            else cmdList[topPtr,  2] = (char)numPwm8.Value;
+            cmdList[topPtr,  3] = (char)numSat8.Value;
             topPtr++; cmdMem.Text = Convert.ToString(topPtr);
         }else if (memMode==false) {
             // The output plus 128 must not exceed 255, or Convert.ToByte throws.
