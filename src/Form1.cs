@@ -443,8 +443,7 @@ namespace WS10MS03A {
             // values of 128 and up as reverse.
             if (devRev2.Checked==true) cmdList[topPtr,  2] = (char)(numPwm2.Value+128);
             else cmdList[topPtr,  2] = (char)numPwm2.Value;
-            // The cast to int drops any fraction of the NumericUpDown value before it is stored as
-            // a char.
+            // The cast to char drops any fraction of the NumericUpDown value before it is stored.
             cmdList[topPtr,  3] = (char)numSat2.Value;
             // topPtr counts stored rows and is shown in cmdMem, so the label always shows the next
             // free row.
